@@ -4,6 +4,8 @@ using UnityEngine.Rendering;
 
 namespace Code.Infrastructure.Utils
 {
+    using Camera = UnityEngine.Camera;
+
     public static class HitBoxUtil
     {
         private static Mesh _unitCubeMesh;

@@ -1,0 +1,8 @@
+namespace Code.Infrastructure.App
+{
+    public enum AppStates
+    {
+        Testing,
+        BattleState
+    }
+}

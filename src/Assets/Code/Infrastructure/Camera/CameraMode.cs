@@ -1,0 +1,7 @@
+namespace Code.Infrastructure.Camera
+{
+    public enum CameraMode
+    {
+        BattleMode
+    }
+}

@@ -1,0 +1,8 @@
+namespace Code.Infrastructure.Input
+{
+    public enum ActionMappings
+    {
+        Debug,
+        BattleMode
+    }
+}

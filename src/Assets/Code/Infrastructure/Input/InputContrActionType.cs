@@ -1,0 +1,11 @@
+namespace Code.Infrastructure.Input
+{
+    public enum InputContrActionType
+    {
+        ChangeRotation,
+        Select,
+        Confirm,
+        Cancel,
+        Mark
+    }
+}

@@ -1,0 +1,8 @@
+namespace Code.Infrastructure.SceneLoader
+{
+    public enum SceneId
+    {
+        Testing,
+        Battle
+    }
+}

@@ -1,0 +1,9 @@
+using Cysharp.Threading.Tasks;
+
+namespace Code.Infrastructure.Volume
+{
+    public interface IVolumeFactoryInitializer
+    {
+        UniTask LoadConfigs();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Code.Infrastructure.Volume
+{
+    public enum VolumeId
+    {
+        Default,
+        Battle
+    }
+}

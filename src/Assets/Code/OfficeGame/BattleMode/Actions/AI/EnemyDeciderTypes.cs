@@ -1,0 +1,7 @@
+namespace Code.OfficeGame.BattleMode.Actions.AI
+{
+    public enum EnemyDeciderTypes
+    {
+        FrankAttack
+    }
+}

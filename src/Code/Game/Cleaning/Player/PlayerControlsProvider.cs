@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Code.Game.Cleaning.Player
+{
+    public class PlayerControlsProvider : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Code.Game.Minigames.MusicGame
+{
+    public enum BeatType
+    {
+        Tap,
+        Hold
+    }
+}

@@ -1,0 +1,9 @@
+namespace Code.Game.OfficeGame.Entities
+{
+    public enum EntityTeam
+    {
+        Good,
+        ChaoticEvil,
+        Neutral
+    }
+}

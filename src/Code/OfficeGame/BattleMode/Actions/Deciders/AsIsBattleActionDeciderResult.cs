@@ -1,0 +1,6 @@
+namespace Code.OfficeGame.BattleMode.Actions.Deciders
+{
+    public class AsIsBattleActionDeciderResult : BattleActionDecisionResult
+    {
+    }
+}

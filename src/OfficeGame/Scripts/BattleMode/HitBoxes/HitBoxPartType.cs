@@ -1,0 +1,12 @@
+namespace Code.OfficeGame.BattleMode.HitBoxes
+{
+    public enum HitBoxPartType
+    {
+        Body,
+        Head,
+        LHand,
+        RHand,
+        LAnkle,
+        RAnkle
+    }
+}

@@ -1,0 +1,91 @@
+// Stand-in for Cysharp's ObservableCollections with its R3 extension (ObservableDictionary, ObserveDictionaryAdd): only the members the game calls, written from its calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using ObservableCollections;
+
+namespace ObservableCollections
+{
+    public class ObservableDictionary<TKey, TValue> : IEnumerable<KeyValuePair<TKey, TValue>>
+    {
+        private readonly Dictionary<TKey, TValue> _dictionary = new Dictionary<TKey, TValue>();
+
+        internal event Action<TKey, TValue> Added;
+
+        public int Count => _dictionary.Count;
+
+        public TValue this[TKey key]
+        {
+            get => _dictionary[key];
+            set
+            {
+                var isNew = !_dictionary.ContainsKey(key);
+                _dictionary[key] = value;
+                if (isNew)
+                {
+                    Added?.Invoke(key, value);
+                }
+            }
+        }
+
+        public void Add(TKey key, TValue value)
+        {
+            _dictionary.Add(key, value);
+            Added?.Invoke(key, value);
+        }
+
+        public bool Remove(TKey key)
+        {
+            return _dictionary.Remove(key);
+        }
+
+        public bool TryGetValue(TKey key, out TValue value)
+        {
+            return _dictionary.TryGetValue(key, out value);
+        }
+
+        public bool ContainsKey(TKey key)
+        {
+            return _dictionary.ContainsKey(key);
+        }
+
+        public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
+        {
+            return _dictionary.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}
+
+namespace R3
+{
+    public readonly struct DictionaryAddEvent<TKey, TValue>
+    {
+        public DictionaryAddEvent(TKey key, TValue value)
+        {
+            Key = key;
+            Value = value;
+        }
+
+        public TKey Key { get; }
+
+        public TValue Value { get; }
+    }
+
+    public static class ObservableCollectionR3Extensions
+    {
+        public static Observable<DictionaryAddEvent<TKey, TValue>> ObserveDictionaryAdd<TKey, TValue>(this ObservableDictionary<TKey, TValue> source)
+        {
+            return Observable.Create<DictionaryAddEvent<TKey, TValue>>(observer =>
+            {
+                Action<TKey, TValue> handler = (key, value) => observer.OnNext(new DictionaryAddEvent<TKey, TValue>(key, value));
+                source.Added += handler;
+                return Disposable.Create(() => source.Added -= handler);
+            });
+        }
+    }
+}
