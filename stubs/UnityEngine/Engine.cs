@@ -60,6 +60,15 @@ namespace UnityEngine
             for (int i = 0; i < count; i++) Frame();
         }
 
+        public static void Reset()
+        {
+            foreach (var root in GameObject.All.Where(go => go.transform.parent == null).ToList())
+                Object.Destroy(root);
+            SceneManager.Loaded.Clear();
+            _continuations.Clear();
+            Shader.Registered.Clear();
+        }
+
         internal static void AddContinuation(Action continuation) => _continuations.Add(continuation);
 
         private static List<MonoBehaviour> ActiveBehaviours() =>

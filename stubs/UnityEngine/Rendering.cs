@@ -33,7 +33,7 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        private static readonly Dictionary<string, Shader> Registered = new();
+        internal static readonly Dictionary<string, Shader> Registered = new();
         private static readonly Dictionary<string, int> Ids = new();
 
         public static void Register(string shaderName) => Registered[shaderName] = new Shader { name = shaderName };
