@@ -65,11 +65,11 @@ namespace Example
             groundBox.center = new Vector3(0f, -0.5f, 0f);
             groundBox.size = new Vector3(60f, 1f, 60f);
 
-            var player = Fighter("Player", Vector3.zero, 0f, EntityTeam.Good, 100,
+            var player = Fighter("Player", new Vector3(0f, 0f, -2f), 0f, EntityTeam.Good, 100,
                 BattleActionType.Move, BattleActionType.Wait, BattleActionType.PlayerAttackMMA);
             Serialize(player.AddComponent<EntityAnimator>(), "animator", player.GetComponent<EntityProperties>().animator);
             player.AddComponent<PlayerControlsProvider>();
-            Fighter("Frank", new Vector3(0f, 0f, 6f), 180f, EntityTeam.ChaoticEvil, 60, BattleActionType.PlayerAttackMMA);
+            Fighter("Frank", new Vector3(0f, 0f, 4f), 180f, EntityTeam.ChaoticEvil, 60, BattleActionType.PlayerAttackMMA);
         }
 
         public static GameObject Fighter(string name, Vector3 position, float yaw, EntityTeam team, int health,

@@ -69,9 +69,9 @@ namespace UnityEngine
             return (T)map[original];
         }
 
-        private static void Remap(Component copy, Dictionary<Object, Object> map)
+        private static void Remap(object copy, Dictionary<Object, Object> map)
         {
-            for (Type type = copy.GetType(); type != typeof(Component); type = type.BaseType)
+            for (Type type = copy.GetType(); type != typeof(Component) && type != typeof(object); type = type.BaseType)
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public |
                                                      BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     field.SetValue(copy, RemapValue(field.GetValue(copy), map));
@@ -98,6 +98,11 @@ namespace UnityEngine
                     foreach (var item in list)
                         newList.Add(RemapValue(item, map));
                     return newList;
+                case not null and not Delegate when value.GetType().IsClass && value.GetType().IsSerializable && value is not string:
+                    var copy = typeof(object).GetMethod(nameof(MemberwiseClone), BindingFlags.Instance | BindingFlags.NonPublic)!
+                        .Invoke(value, null);
+                    Remap(copy, map);
+                    return copy;
                 default:
                     return value;
             }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
+    [Serializable]
     public class UnityEvent
     {
         private readonly List<Action> _listeners = new();
@@ -38,6 +39,7 @@ namespace UnityEngine.UI
             set => _onClick = value ?? new ButtonClickedEvent();
         }
 
+        [Serializable]
         public class ButtonClickedEvent : Events.UnityEvent
         {
         }

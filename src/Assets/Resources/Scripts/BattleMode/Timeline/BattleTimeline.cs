@@ -126,9 +126,6 @@ namespace Code.OfficeGame.BattleMode.Timeline
                                 _battleActionDatas[entityId],
                                 _actionDecisionResults[entityId]
                             );
-
-                            _battleActionDatas.Remove(entityId);
-                            _actionDecisionResults.Remove(entityId);
                         }
 
                         return readyEntities;
