@@ -146,8 +146,10 @@ namespace BattleMode.Tests
         public void HitboxDrawersRenderBoxesEachFrameUntilExpiredAndNeedTheShader()
         {
             World.Reset();
-            typeof(HitboxDrawer).GetField("_initialized", System.Reflection.BindingFlags.Static |
-                                                         System.Reflection.BindingFlags.NonPublic)!.SetValue(null, false);
+            const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+            typeof(HitboxDrawer).GetField("_initialized", hidden)!.SetValue(null, false);
+            typeof(HitboxDrawer).GetField("_material", hidden)!.SetValue(null, null);
+            Camera.onPreCull -= typeof(HitboxDrawer).GetMethod("OnPreCullLegacy", hidden)!.CreateDelegate<Action<Camera>>();
             new GameObject("Main Camera").AddComponent<Camera>();
             var box = new GameObject("Box").AddComponent<BoxCollider>();
             var log = new StringWriter();

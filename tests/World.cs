@@ -1,9 +1,11 @@
 using System.IO;
+using Code.Game.OfficeGame.Entities;
 using Example;
 using Reflex.Core;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -26,6 +28,14 @@ namespace BattleMode.Tests
             Reset();
             Host.Start();
             Engine.Frames(2);
+        }
+
+        public static GameObject Spawn(string name, Vector3 position)
+        {
+            GameObject fighter = null;
+            SceneManager.RegisterScene(name, () => fighter = GameWorld.Fighter(name, position, 0f, EntityTeam.Neutral, 50));
+            SceneManager.LoadSceneAsync(name, LoadSceneMode.Additive);
+            return fighter;
         }
 
         public static string Run(params string[] commands)
