@@ -10,8 +10,7 @@ namespace Reflex.Enums
 {
     public enum Lifetime
     {
-        Singleton,
-        Transient
+        Singleton
     }
 
     public enum Resolution
@@ -23,7 +22,7 @@ namespace Reflex.Enums
 
 namespace Reflex.Attributes
 {
-    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Method)]
     public sealed class InjectAttribute : Attribute
     {
     }
@@ -37,31 +36,16 @@ namespace Reflex.Core
     internal sealed class Binding
     {
         public Type Concrete;
-        public Lifetime Lifetime;
         public Resolution Resolution;
         public object Instance;
-        public bool HasInstance;
         public Container Owner;
 
-        public object Get(Container resolver)
-        {
-            if (HasInstance)
-            {
-                return Instance;
-            }
-            if (Lifetime == Lifetime.Transient)
-            {
-                return resolver.Construct(Concrete);
-            }
-            Instance = Owner.Construct(Concrete);
-            HasInstance = true;
-            return Instance;
-        }
+        public object Get() => Instance ??= Owner.Construct(Concrete);
     }
 
     public sealed class ContainerBuilder
     {
-        private readonly List<KeyValuePair<Type[], Binding>> _registrations = new List<KeyValuePair<Type[], Binding>>();
+        private readonly List<(Type[] Contracts, Binding Binding)> _registrations = new();
         private Container _parent;
 
         public ContainerBuilder SetParent(Container parent)
@@ -70,42 +54,36 @@ namespace Reflex.Core
             return this;
         }
 
-        public ContainerBuilder RegisterValue(object value)
-        {
-            return RegisterValue(value, new[] { value.GetType() });
-        }
+        public ContainerBuilder RegisterValue(object value) => RegisterValue(value, new[] { value.GetType() });
 
-        public ContainerBuilder RegisterValue(object value, Type[] contracts)
-        {
-            _registrations.Add(new KeyValuePair<Type[], Binding>(contracts, new Binding { Concrete = value.GetType(), Lifetime = Lifetime.Singleton, Instance = value, HasInstance = true }));
-            return this;
-        }
+        public ContainerBuilder RegisterValue(object value, Type[] contracts) =>
+            Register(contracts, new Binding { Concrete = value.GetType(), Instance = value });
 
-        public ContainerBuilder RegisterType(Type concrete, Lifetime lifetime, Resolution resolution)
-        {
-            return RegisterType(concrete, new[] { concrete }, lifetime, resolution);
-        }
+        public ContainerBuilder RegisterType(Type concrete, Lifetime lifetime, Resolution resolution) =>
+            RegisterType(concrete, new[] { concrete }, lifetime, resolution);
 
-        public ContainerBuilder RegisterType(Type concrete, Type[] contracts, Lifetime lifetime, Resolution resolution)
+        public ContainerBuilder RegisterType(Type concrete, Type[] contracts, Lifetime lifetime, Resolution resolution) =>
+            Register(contracts, new Binding { Concrete = concrete, Resolution = resolution });
+
+        private ContainerBuilder Register(Type[] contracts, Binding binding)
         {
-            _registrations.Add(new KeyValuePair<Type[], Binding>(contracts, new Binding { Concrete = concrete, Lifetime = lifetime, Resolution = resolution }));
+            _registrations.Add((contracts, binding));
             return this;
         }
 
         public Container Build()
         {
             var container = new Container(_parent);
-            foreach (var registration in _registrations)
+            foreach (var (contracts, binding) in _registrations)
             {
-                registration.Value.Owner = container;
-                container.Add(registration.Key, registration.Value);
+                binding.Owner = container;
+                container.Add(contracts, binding);
             }
-            foreach (var registration in _registrations)
+            foreach (var (_, binding) in _registrations)
             {
-                var binding = registration.Value;
-                if (!binding.HasInstance && binding.Lifetime == Lifetime.Singleton && binding.Resolution == Resolution.Eager)
+                if (binding.Resolution == Resolution.Eager)
                 {
-                    binding.Get(container);
+                    binding.Get();
                 }
             }
             return container;
@@ -114,44 +92,27 @@ namespace Reflex.Core
 
     public sealed class Container : IDisposable
     {
-        private readonly Dictionary<Type, List<Binding>> _bindings = new Dictionary<Type, List<Binding>>();
-        private readonly List<IDisposable> _disposables = new List<IDisposable>();
+        private readonly Dictionary<Type, List<Binding>> _bindings = new();
+        private readonly List<IDisposable> _disposables = new();
 
-        internal Container(Container parent)
-        {
-            Parent = parent;
-        }
+        internal Container(Container parent) => Parent = parent;
 
         public static Container RootContainer { get; set; }
 
         public Container Parent { get; }
 
-        public T Resolve<T>()
-        {
-            return (T)Resolve(typeof(T));
-        }
+        public T Resolve<T>() => (T)Resolve(typeof(T));
 
-        public object Resolve(Type contract)
-        {
-            for (var container = this; container != null; container = container.Parent)
-            {
-                if (container._bindings.TryGetValue(contract, out var list))
-                {
-                    return list[list.Count - 1].Get(this);
-                }
-            }
-            throw new InvalidOperationException($"Cannot resolve unknown type '{contract.FullName}'.");
-        }
+        public object Resolve(Type contract) =>
+            _bindings.TryGetValue(contract, out var list)
+                ? list[^1].Get()
+                : Parent?.Resolve(contract) ?? throw new InvalidOperationException($"Cannot resolve unknown type '{contract.FullName}'.");
 
         public void Dispose()
         {
-            var seen = new HashSet<object>(ReferenceEqualityComparer.Instance);
-            for (var i = _disposables.Count - 1; i >= 0; i--)
+            foreach (var disposable in Enumerable.Reverse(_disposables).Distinct<IDisposable>(ReferenceEqualityComparer.Instance))
             {
-                if (seen.Add(_disposables[i]))
-                {
-                    _disposables[i].Dispose();
-                }
+                disposable.Dispose();
             }
             _disposables.Clear();
         }
@@ -166,7 +127,7 @@ namespace Reflex.Core
                 }
                 list.Add(binding);
             }
-            if (binding.HasInstance && binding.Instance is IDisposable disposable)
+            if (binding.Instance is IDisposable disposable)
             {
                 _disposables.Add(disposable);
             }
@@ -174,31 +135,19 @@ namespace Reflex.Core
 
         internal object ResolveParameter(Type type)
         {
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>))
+            if (!type.IsGenericType || type.GetGenericTypeDefinition() != typeof(IEnumerable<>))
             {
-                var element = type.GetGenericArguments()[0];
-                var chain = new List<Container>();
-                for (var container = this; container != null; container = container.Parent)
-                {
-                    chain.Insert(0, container);
-                }
-                var items = new List<object>();
-                foreach (var container in chain)
-                {
-                    if (container._bindings.TryGetValue(element, out var list))
-                    {
-                        items.AddRange(list.Select(b => b.Get(this)));
-                    }
-                }
-                var array = Array.CreateInstance(element, items.Count);
-                for (var i = 0; i < items.Count; i++)
-                {
-                    array.SetValue(items[i], i);
-                }
-                return array;
+                return Resolve(type);
             }
-            return Resolve(type);
+            var element = type.GetGenericArguments()[0];
+            var items = ResolveAll(element).ToArray();
+            var array = Array.CreateInstance(element, items.Length);
+            Array.Copy(items, array, items.Length);
+            return array;
         }
+
+        private IEnumerable<object> ResolveAll(Type element) =>
+            (Parent?.ResolveAll(element) ?? []).Concat(_bindings.TryGetValue(element, out var list) ? list.Select(binding => binding.Get()) : []);
 
         internal object Construct(Type concrete)
         {
@@ -228,14 +177,6 @@ namespace Reflex.Injectors
         {
             for (var type = obj.GetType(); type != null; type = type.BaseType)
             {
-                foreach (var field in type.GetFields(Flags).Where(f => f.IsDefined(typeof(InjectAttribute), true)))
-                {
-                    field.SetValue(obj, container.Resolve(field.FieldType));
-                }
-                foreach (var property in type.GetProperties(Flags).Where(p => p.IsDefined(typeof(InjectAttribute), true)))
-                {
-                    property.SetValue(obj, container.Resolve(property.PropertyType));
-                }
                 foreach (var method in type.GetMethods(Flags).Where(m => m.IsDefined(typeof(InjectAttribute), true)))
                 {
                     method.Invoke(obj, method.GetParameters().Select(p => container.ResolveParameter(p.ParameterType)).ToArray());
@@ -248,12 +189,9 @@ namespace Reflex.Injectors
     {
         public static void InjectRecursiveMany(List<GameObject> gameObjects, Container container)
         {
-            foreach (var gameObject in gameObjects)
+            foreach (var behaviour in gameObjects.SelectMany(gameObject => gameObject.GetComponentsInChildren<MonoBehaviour>(true)))
             {
-                foreach (var behaviour in gameObject.GetComponentsInChildren<MonoBehaviour>(true))
-                {
-                    AttributeInjector.Inject(behaviour, container);
-                }
+                AttributeInjector.Inject(behaviour, container);
             }
         }
     }

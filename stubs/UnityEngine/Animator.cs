@@ -21,12 +21,7 @@ namespace UnityEngine
         public readonly int fullPathHash, shortNameHash;
         public readonly float normalizedTime, length;
 
-        public AnimatorStateInfo(int hash, float time)
-        {
-            fullPathHash = shortNameHash = hash;
-            normalizedTime = time;
-            length = 1f;
-        }
+        public AnimatorStateInfo(int hash, float time) => (fullPathHash, shortNameHash, normalizedTime, length) = (hash, hash, time, 1f);
 
         public bool IsName(string name) => Animator.StringToHash(name) == fullPathHash;
     }
@@ -36,12 +31,8 @@ namespace UnityEngine
         public readonly float normalizedTime, duration;
         public readonly DurationUnit durationUnit;
 
-        public AnimatorTransitionInfo(float time, float duration, DurationUnit unit)
-        {
-            normalizedTime = time;
-            this.duration = duration;
-            durationUnit = unit;
-        }
+        public AnimatorTransitionInfo(float time, float duration, DurationUnit unit) =>
+            (normalizedTime, this.duration, durationUnit) = (time, duration, unit);
     }
 
     public class Animator : Behaviour
@@ -54,9 +45,9 @@ namespace UnityEngine
             public DurationUnit Unit;
         }
 
-        private Layer[] _layers = new Layer[0];
+        private Layer[] _layers = [];
         private List<AnimatorControllerParameter> _parameters = new();
-        private double[] _values = new double[0];
+        private double[] _values = [];
 
         public float speed { get; set; } = 1f;
         public bool applyRootMotion { get; set; }
@@ -105,13 +96,10 @@ namespace UnityEngine
         public void SetFloat(int id, float value) => Set(id, value);
         public void SetFloat(string name, float value) => Set(StringToHash(name), value);
         public int GetInteger(int id) => (int)Get(id);
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
         public void SetInteger(int id, int value) => Set(id, value);
-        public void SetInteger(string name, int value) => Set(StringToHash(name), value);
         public bool GetBool(int id) => Get(id) != 0;
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public void SetBool(int id, bool value) => Set(id, value ? 1 : 0);
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetTrigger(int id) => Set(id, 1);
         public void SetTrigger(string name) => Set(StringToHash(name), 1);
         public void ResetTrigger(int id) => Set(id, 0);
@@ -125,10 +113,9 @@ namespace UnityEngine
             if (Has(layer)) _layers[layer].Weight = weight;
         }
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
-            Play(StringToHash(stateName), layer, normalizedTime);
+        public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName), layer, normalizedTime);
 
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        public void Play(int stateNameHash, int layer, float normalizedTime)
         {
             if (!Has(layer = Math.Max(layer, 0))) return;
             ref Layer l = ref _layers[layer];
@@ -138,14 +125,12 @@ namespace UnityEngine
             l.InTransition = false;
         }
 
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1,
-            float normalizedTimeOffset = float.NegativeInfinity) =>
+        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) =>
             StartTransition(stateHashName, normalizedTransitionDuration, DurationUnit.Normalized, layer,
                 float.IsNegativeInfinity(normalizedTimeOffset) ? 0f : normalizedTimeOffset);
 
-        public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1,
-            float fixedTimeOffset = 0f) =>
-            StartTransition(stateHashName, fixedTransitionDuration, DurationUnit.Fixed, layer, fixedTimeOffset);
+        public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration) =>
+            StartTransition(stateHashName, fixedTransitionDuration, DurationUnit.Fixed, -1, 0f);
 
         // Every state lasts 1 s: normalized and fixed times are the same number.
         private void StartTransition(int hash, float duration, DurationUnit unit, int layer, float offset)
@@ -185,9 +170,7 @@ namespace UnityEngine
             IsInTransition(layer) && _layers[layer] is var l ? new(l.Next, l.NextTime) : default;
 
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layer) =>
-            IsInTransition(layer) && _layers[layer] is var l
-                ? new(l.Elapsed / l.Duration, l.Duration, l.Unit)
-                : default;
+            IsInTransition(layer) && _layers[layer] is var l ? new(l.Elapsed / l.Duration, l.Duration, l.Unit) : default;
 
         public void Rebind()
         {

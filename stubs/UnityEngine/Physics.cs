@@ -1,13 +1,12 @@
 // Stand-in for Unity physics queries (colliders, layer masks, overlap and raycast): box colliders are tested as world-axis bounds.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
     }
 
     public class BoxCollider : Collider
@@ -25,50 +24,36 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int value) => new LayerMask { value = value };
 
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var layerName in layerNames)
-            {
-                int layer = NameToLayer(layerName);
-                if (layer >= 0) mask |= 1 << layer;
-            }
+        public static int GetMask(params string[] layerNames) =>
+            layerNames.Select(NameToLayer).Where(layer => layer >= 0).Aggregate(0, (mask, layer) => mask | 1 << layer);
 
-            return mask;
-        }
-
-        public static int NameToLayer(string layerName)
-        {
-            if (layerName == null) return -1;
-            if (Layers.TryGetValue(layerName, out int layer)) return layer;
-            if (Layers.Count >= 32) return -1;
-            return Layers[layerName] = Layers.Count;
-        }
+        public static int NameToLayer(string layerName) =>
+            layerName == null ? -1
+            : Layers.TryGetValue(layerName, out int layer) ? layer
+            : Layers.Count >= 32 ? -1
+            : Layers[layerName] = Layers.Count;
     }
 
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum QueryTriggerInteraction { Collide }
 
-    public enum SimulationMode { FixedUpdate, Update, Script }
+    public enum SimulationMode { FixedUpdate, Script }
 
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Collider collider { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public static class Physics
     {
-        public static SimulationMode simulationMode { get; set; } = SimulationMode.FixedUpdate;
+        public static SimulationMode simulationMode { get; set; }
 
         public static void Simulate(float step) { }
 
         public static void SyncTransforms() { }
 
         public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation,
-            int layerMask, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
             Vector3 x = orientation * new Vector3(halfExtents.x, 0f, 0f);
             Vector3 y = orientation * new Vector3(0f, halfExtents.y, 0f);
@@ -77,7 +62,7 @@ namespace UnityEngine
                 Math.Abs(x.y) + Math.Abs(y.y) + Math.Abs(z.y), Math.Abs(x.z) + Math.Abs(y.z) + Math.Abs(z.z));
             Vector3 min = center - extent, max = center + extent;
             int count = 0;
-            foreach (var box in Candidates(layerMask, queryTriggerInteraction))
+            foreach (var box in Candidates(layerMask))
             {
                 if (count >= results.Length) break;
                 Bounds(box, out Vector3 boxMin, out Vector3 boxMax);
@@ -89,18 +74,17 @@ namespace UnityEngine
             return count;
         }
 
-        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results,
-            float maxDistance = Mathf.Infinity, int layerMask = -1)
+        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask)
         {
             float length = direction.magnitude;
             if (length < 1e-6f || results.Length == 0) return 0;
             Vector3 dir = direction / length;
             var hits = new List<RaycastHit>();
-            foreach (var box in Candidates(layerMask, QueryTriggerInteraction.UseGlobal))
+            foreach (var box in Candidates(layerMask))
             {
                 Bounds(box, out Vector3 min, out Vector3 max);
-                if (Slab(origin, dir, min, max, out float distance, out Vector3 normal) && distance <= maxDistance)
-                    hits.Add(new RaycastHit { point = origin + dir * distance, normal = normal, distance = distance, collider = box });
+                if (Slab(origin, dir, min, max, out float distance) && distance <= maxDistance)
+                    hits.Add(new RaycastHit { point = origin + dir * distance, distance = distance });
             }
 
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
@@ -109,14 +93,13 @@ namespace UnityEngine
             return count;
         }
 
-        private static IEnumerable<BoxCollider> Candidates(int layerMask, QueryTriggerInteraction triggers)
+        private static IEnumerable<BoxCollider> Candidates(int layerMask)
         {
             foreach (var go in GameObject.All.ToArray())
             {
                 if (!go.activeInHierarchy || go.layer < 0 || go.layer > 31 || (layerMask & (1 << go.layer)) == 0) continue;
                 foreach (var component in go.Components)
-                    if (component is BoxCollider box && box.enabled && !box.Destroyed &&
-                        !(box.isTrigger && triggers == QueryTriggerInteraction.Ignore))
+                    if (component is BoxCollider box && !box.Destroyed)
                         yield return box;
             }
         }
@@ -136,17 +119,13 @@ namespace UnityEngine
             }
         }
 
-        private static bool Slab(Vector3 origin, Vector3 dir, Vector3 min, Vector3 max, out float distance, out Vector3 normal)
+        private static bool Slab(Vector3 origin, Vector3 dir, Vector3 min, Vector3 max, out float distance)
         {
             float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
             distance = 0f;
-            normal = Vector3.zero;
             for (int axis = 0; axis < 3; axis++)
             {
-                float o = axis == 0 ? origin.x : axis == 1 ? origin.y : origin.z;
-                float d = axis == 0 ? dir.x : axis == 1 ? dir.y : dir.z;
-                float lo = axis == 0 ? min.x : axis == 1 ? min.y : min.z;
-                float hi = axis == 0 ? max.x : axis == 1 ? max.y : max.z;
+                float o = Axis(origin, axis), d = Axis(dir, axis), lo = Axis(min, axis), hi = Axis(max, axis);
                 if (Math.Abs(d) < 1e-8f)
                 {
                     if (o < lo || o > hi) return false;
@@ -154,15 +133,9 @@ namespace UnityEngine
                 }
 
                 float t1 = (lo - o) / d, t2 = (hi - o) / d;
-                float near = Math.Min(t1, t2), far = Math.Max(t1, t2);
-                if (near > enter)
-                {
-                    enter = near;
-                    float sign = d > 0f ? -1f : 1f;
-                    normal = new Vector3(axis == 0 ? sign : 0f, axis == 1 ? sign : 0f, axis == 2 ? sign : 0f);
-                }
-
-                exit = Math.Min(exit, far);
+                float near = Math.Min(t1, t2);
+                if (near > enter) enter = near;
+                exit = Math.Min(exit, Math.Max(t1, t2));
                 if (enter > exit) return false;
             }
 
@@ -170,5 +143,7 @@ namespace UnityEngine
             distance = enter;
             return true;
         }
+
+        private static float Axis(Vector3 vector, int axis) => axis == 0 ? vector.x : axis == 1 ? vector.y : vector.z;
     }
 }
