@@ -31,7 +31,6 @@ namespace UnityEngine
             SynchronizationContext.SetSynchronizationContext(Context);
             Time.unscaledDeltaTime = Time.deltaTime = deltaTime;
             Time.unscaledTime += deltaTime;
-            Time.frameCount++;
             Graphics.DrawnThisFrame.Clear();
 
             foreach (var mb in ActiveBehaviours())
@@ -128,7 +127,6 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     public static class Debug

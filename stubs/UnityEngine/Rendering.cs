@@ -53,7 +53,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<int, Color> _colors = new();
         public void SetColor(int nameID, Color value) => _colors[nameID] = value;
-        public Color GetColor(int nameID) => _colors.GetValueOrDefault(nameID);
     }
 
     public static class Graphics
@@ -77,7 +76,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode { get; set; }
         public int sortingOrder { get; set; }
-        public Camera worldCamera { get; set; }
         public float planeDistance { get; set; }
     }
 }

@@ -91,7 +91,5 @@ namespace UnityEngine
 {
     public class AsyncOperation
     {
-        public bool isDone => true;
-        public float progress => 1f;
     }
 }
