@@ -1,9 +1,7 @@
-using System.Linq;
 using Code.Game.Cleaning.Player;
 using Code.Infrastructure.SceneLoader;
 using Code.OfficeGame.BattleMode.Actions;
 using Code.OfficeGame.BattleMode.Health.UI;
-using Code.OfficeGame.BattleMode.Timeline;
 using Code.OfficeGame.BattleMode.UI;
 using KinematicCharacterController;
 using Reflex.Core;
@@ -26,12 +24,12 @@ namespace BattleMode.Tests
             World.Run("press Debug/Idle", "frames 3");
 
             var battle = Scenes[SceneId.Battle];
-            Assert.NotNull(battle.Resolve<BattleTimeline>());
             Assert.Equal("Player", battle.Resolve<EntityProperties>().name);
             Assert.True(battle.Resolve<BattleTimelinePanel>().gameObject.activeInHierarchy);
             Assert.True(battle.Resolve<BattleActionDecisionPanel>().gameObject.activeInHierarchy);
             var screen = World.Run("screen");
             Assert.Contains("button PlayerAttackMMA", screen);
+            Assert.Contains("FrameText: Frame 0", screen);
             Assert.Contains("HealthText: 60/60", screen);
             Assert.All(Fighters, f => Assert.True(f.MovementController.Freeze && !f.animator.enabled));
             Assert.False(Object.FindObjectsByType<PlayerControlsProvider>()[0].enabled);

@@ -1,8 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Code.Game.OfficeGame.Entities;
-using Code.Game.Gameplay.Player;
-using Code.Infrastructure.Particles;
+using Code.Infrastructure.Camera;
 using Code.Infrastructure.SceneLoader;
 using Code.Infrastructure.Utils;
 using Code.OfficeGame.BattleMode.Actions;
@@ -13,10 +12,11 @@ using Code.OfficeGame.BattleMode.Actions.Deciders;
 using Code.OfficeGame.BattleMode.Actions.HoloCopy;
 using Code.OfficeGame.BattleMode.Actions.Player;
 using Code.OfficeGame.BattleMode.Health;
+using Code.OfficeGame.BattleMode.Health.UI;
 using Code.OfficeGame.BattleMode.HitBoxes;
+using Code.OfficeGame.BattleMode.Timeline;
 using Cysharp.Threading.Tasks;
 using Example;
-using KinematicCharacterController;
 using Reflex.Core;
 using UnityEngine;
 using Xunit;
@@ -51,20 +51,30 @@ namespace BattleMode.Tests
             Assert.True(Quaternion.Angle(facing, player.transform.rotation) < 1f);
             Assert.Empty(Markers);
             Assert.Contains("Previous: Move", World.Run("screen"));
+            Assert.True(player.animator.GetCurrentAnimatorStateInfo(0).IsName("WalkBlend"));
         }
 
         [Fact]
         public void PreviewReplaysThePlanAndCancelPutsFightersBackAndReturnsToThePanel()
         {
             EnterBattle();
+            World.Run("click Wait", "frames 45", "click Wait", "frames 45", "click Wait", "frames 45");
+            var frank = Fighter("Frank");
+            var frankAt = frank.transform.position;
             World.Run("click Move", "press BattleMode/Mark 0 -10", "press BattleMode/Select", "frames 10");
             var player = Fighter("Player");
             Assert.NotEqual(new Vector3(0f, 0f, -2f), player.transform.position);
 
             World.Run("press BattleMode/Cancel", "frames 2");
-            Assert.Equal(new Vector3(0f, 0f, -2f), player.transform.position);
+            Assert.Equal((new Vector3(0f, 0f, -2f), frankAt), (player.transform.position, frank.transform.position));
             Assert.Contains("button Move", World.Run("screen"));
             Assert.Empty(Markers);
+
+            World.Run("click PlayerAttackMMA", "press BattleMode/Mark 0 10", "press BattleMode/Select", "frames 20");
+            Assert.True(frank.EntityHealth.HealthData.CurrentValue.CurrentHealth < 60);
+            World.Run("press BattleMode/Cancel", "frames 2");
+            Assert.Equal(60, frank.EntityHealth.HealthData.CurrentValue.CurrentHealth);
+            Assert.Contains("button PlayerAttackMMA", World.Run("screen"));
         }
 
         [Fact]
@@ -73,14 +83,22 @@ namespace BattleMode.Tests
             EnterBattle();
             World.Run("click Wait", "frames 45", "click Wait", "frames 45", "click Wait", "frames 45");
             var frank = Fighter("Frank");
+            var camera = Container.RootContainer.Resolve<CameraStateMachine>().Camera;
+            Assert.Contains("FrameText: Frame 90", World.Run("screen"));
+            Assert.Contains(Object.FindObjectsByType<EntityHealthPanel>(),
+                panel => panel.transform.position == camera.WorldToScreenPoint(frank.GetComponentInChildren<HealthBarTarget>().transform.position));
             World.Run("click PlayerAttackMMA", "press BattleMode/Mark 0 0", "press BattleMode/Select",
                 "press BattleMode/Confirm", "frames 15");
             float before = frank.transform.position.z;
             int health = frank.EntityHealth.HealthData.CurrentValue.CurrentHealth;
-            Assert.True(health < 60 && health % 5 == 0);
-            Assert.Contains($"HealthText: {health}/60", World.Run("screen"));
+            Assert.Equal(50, health);
+            Assert.Contains("HealthText: 50/60", World.Run("screen"));
             Assert.True(Object.FindObjectsByType<ParticleSystem>().Single().EmittedCount > 0);
 
+            frank.EntityHealth.SetHealthData(new HealthData { MaxHealth = 60, CurrentHealth = 19 });
+            Assert.Contains("HealthBar: 0.32 RGBA(0.000, 1.000, 0.000, 1.000)", World.Run("screen"));
+            frank.EntityHealth.SetHealthData(new HealthData { MaxHealth = 60, CurrentHealth = 18 });
+            Assert.Contains("HealthBar: 0.30 RGBA(1.000, 0.000, 0.000, 1.000)", World.Run("screen"));
             frank.EntityHealth.SetHealthData(new HealthData { MaxHealth = 60, CurrentHealth = 1 });
             World.Run("frames 40");
             Assert.True(frank.EntityHealth.IsDead);
@@ -95,11 +113,7 @@ namespace BattleMode.Tests
         public void FrankWalksUpToHalfAMetreThenAttacks()
         {
             EnterBattle();
-            var configs = Battle.Resolve<MultipleConfig<BattleActionParameters>>();
-            var actions = new BattleAction[]
-            {
-                new BattleActionMove(configs), new BattleActionPlayerAttackMMA(configs, Battle.Resolve<IParticleService>())
-            }.ToDictionary(a => a.ActionType);
+            var actions = Battle.Resolve<IEnumerable<BattleAction>>().ToDictionary(a => a.ActionType);
             var frank = Fighter("Frank");
             var decider = (FrankAttackDecider)Battle.Resolve<EnemyDecider>();
 
@@ -128,35 +142,25 @@ namespace BattleMode.Tests
         }
 
         [Fact]
-        public void StaggerKnocksBackItsDistanceAndWaitEndsAfterItsFrames()
+        public void StaggerKnocksBackNoFurtherThanItsDistanceAndReturnsToTheEntryState()
         {
-            World.Reset();
-            var fighter = World.Spawn("Dummy", Vector3.zero).GetComponent<EntityProperties>();
-            var configs = new MultipleConfig<BattleActionParameters>();
-            Addressables(configs, new BattleActionParameters { ActionType = BattleActionType.Wait, TotalFrames = 30 },
-                new BattleActionParameters { ActionType = BattleActionType.Stugger, TotalFrames = 30 });
-            var stugger = new StuggerActionData { TotalFrames = 30, KnockbackDirection = new Vector3(0f, 0f, -1f), KnockbackSpeed = 6f, KnockbackDistance = 2f };
-            var wait = new BattleActionWait(configs).MountAndGetFrames(fighter, new AsIsBattleActionDeciderResult());
-            var stuggerAction = new BattleActionStugger(configs);
-            for (int frame = 1; frame <= 30; frame++)
+            EnterBattle();
+            var stugger = Battle.Resolve<IEnumerable<BattleAction>>().Single(a => a.ActionType == BattleActionType.Stugger);
+            var attack = (AttackActionConfig)Battle.Resolve<MultipleConfig<BattleActionParameters>>().Configs
+                .Single(c => c.ActionType == BattleActionType.PlayerAttackMMA);
+            var player = Fighter("Player");
+            var data = (StuggerActionData)stugger.MountAndGetFrames(player, new AsIsBattleActionDeciderResult());
+            data.KnockbackDirection = new Vector3(0f, 0f, -1f);
+            data.KnockbackSpeed = attack.KnockbackSpeed * 2f;
+            data.KnockbackDistance = attack.KnockbackDistance;
+            while (!data.Finished)
             {
-                Assert.False(wait.Finished || stugger.Finished);
-                new BattleActionWait(configs).Tick(1f / 60f, fighter, null, wait);
-                stuggerAction.Tick(1f / 60f, fighter, null, stugger);
+                stugger.Tick(BattleTimeline.TickDelta, player, null, data);
+                player.animator.Update(BattleTimeline.TickDelta);
             }
 
-            Assert.True(wait.Finished && stugger.Finished);
-            Assert.True(Vector3.Distance(new Vector3(0f, 0f, -2f), fighter.KinematicCharacterMotor.TransientPosition) < 0.001f);
-        }
-
-        private static void Addressables(MultipleConfig<BattleActionParameters> configs, params BattleActionParameters[] assets)
-        {
-            Container.RootContainer = new ContainerBuilder()
-                .RegisterValue(new Code.Infrastructure.Configs.ConfigLocator(), new[] { typeof(Code.Infrastructure.Configs.IConfigLocator) })
-                .Build();
-            foreach (var asset in assets)
-                UnityEngine.AddressableAssets.Addressables.AddAsset(asset.ActionType.ToString(), asset, "Configs/BattleActions");
-            configs.LoadConfigs().AsTask().Wait();
+            Assert.True(Vector3.Distance(new Vector3(0f, 0f, -2f - attack.KnockbackDistance), player.KinematicCharacterMotor.TransientPosition) < 0.001f);
+            Assert.True(player.animator.GetCurrentAnimatorStateInfo(0).IsName("WalkBlend"));
         }
 
         [Fact]

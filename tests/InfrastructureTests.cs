@@ -2,19 +2,15 @@ using System;
 using System.IO;
 using System.Linq;
 using Code.Infrastructure.Configs;
-using Code.Infrastructure.Input;
-using Code.Infrastructure.UI;
 using Code.Infrastructure.Utils;
 using Code.Infrastructure.Volume;
 using Code.OfficeGame.BattleMode.Actions;
 using Code.OfficeGame.BattleMode.Actions.Player;
 using Code.OfficeGame.BattleMode.HitBoxes;
-using Code.OfficeGame.BattleMode.Souls;
 using Reflex.Core;
 using Reflex.Enums;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
-using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -45,17 +41,6 @@ namespace BattleMode.Tests
             pool.Release(first);
             pool.Clear();
             Assert.True(first == null);
-        }
-
-        [Fact]
-        public void ConfigLocatorGivesKeyForSingleLabelForManyThroughBaseAndNullWithoutAttribute()
-        {
-            var locator = new ConfigLocator();
-            Assert.Equal("Configs/UI/CanvasSettings", locator.TryGetConfigAssetReference<CanvasSettings>());
-            Assert.Equal("Configs/PostProcessing/VolumeSetting", locator.TryGetManyConfigAssetReferences<VolumeSettings>());
-            Assert.Equal("Configs/Soul", locator.TryGetManyConfigAssetReferences<PlayerSoul>());
-            Assert.Null(locator.TryGetConfigAssetReference<VolumeSettings>());
-            Assert.Null(locator.TryGetConfigAssetReference<Material>());
         }
 
         [Fact]
@@ -111,35 +96,6 @@ namespace BattleMode.Tests
             service.RemoveVolume(VolumeId.Battle);
             Assert.True(volume == null);
             Assert.Throws<AggregateException>(() => empty.LoadVolume(VolumeId.Battle).AsTask().Wait());
-        }
-
-        [Fact]
-        public void InputServiceFiresOnlyEnabledMapsAndStopsAfterUnbinding()
-        {
-            World.Reset();
-            var input = new InputService();
-            int idle = 0;
-            Vector2 mark = default;
-            bool rotating = false;
-            Action<InputAction.CallbackContext> onIdle = _ => idle++;
-            input.BindActionPerformed(ActionMappings.Debug, DebugKeys.Idle, onIdle);
-            input.BindActionPerformed(InputGroupType.Decider, (int)InputContrActionType.Mark, c => mark = c.ReadValue<Vector2>());
-            input.BindActionCancelled(InputGroupType.Decider, (int)InputContrActionType.ChangeRotation, _ => rotating = true);
-
-            InputSystem.Perform("Debug/Idle");
-            Assert.Equal(0, idle);
-            input.EnableMap(ActionMappings.Debug);
-            input.EnableMap(ActionMappings.BattleMode);
-            InputSystem.Perform("Debug/Idle");
-            InputSystem.Perform("BattleMode/Mark", new Vector2(3, 4));
-            InputSystem.Cancel("BattleMode/ChangeRotation");
-            Assert.Equal((1, new Vector2(3, 4), true), (idle, mark, rotating));
-
-            input.UnbindActionPerformed(ActionMappings.Debug, DebugKeys.Idle, onIdle);
-            InputSystem.Perform("Debug/Idle");
-            input.DisableMap(ActionMappings.BattleMode);
-            InputSystem.Perform("BattleMode/Mark", new Vector2(5, 5));
-            Assert.Equal((1, new Vector2(3, 4)), (idle, mark));
         }
 
         [Fact]

@@ -101,7 +101,7 @@ namespace Reflex.Core
 
         public Container Parent { get; }
 
-        public T Resolve<T>() => (T)Resolve(typeof(T));
+        public T Resolve<T>() => (T)ResolveParameter(typeof(T));
 
         public object Resolve(Type contract) =>
             _bindings.TryGetValue(contract, out var list)

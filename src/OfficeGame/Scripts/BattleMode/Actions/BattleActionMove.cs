@@ -10,6 +10,7 @@ namespace Code.OfficeGame.BattleMode.Actions
     {
         private const float MoveSpeed = 3f;
         private const float TurnSpeed = 360f;
+        private static readonly int EntryStateHash = Animator.StringToHash("WalkBlend");
 
         private readonly BattleActionParameters _parameters;
 
@@ -74,7 +75,10 @@ namespace Code.OfficeGame.BattleMode.Actions
             var turned = Quaternion.RotateTowards(motor.TransientRotation, data.Rotation, TurnSpeed * tickDelta);
             motor.SetRotation(turned);
             if (turned == data.Rotation)
+            {
+                entity.animator.Play(EntryStateHash, 0, 0f);
                 data.Finished = true;
+            }
         }
 
         public override void Finish(EntityProperties entity, BattleActionData actionData, BattleActionDecisionResult result)

@@ -7,6 +7,7 @@ namespace Code.OfficeGame.BattleMode.Actions
 {
     public class BattleActionStugger : BattleAction
     {
+        private static readonly int EntryStateHash = Animator.StringToHash("WalkBlend");
         private readonly BattleActionParameters _parameters;
 
         public BattleActionStugger(MultipleConfig<BattleActionParameters> parameters)
@@ -36,7 +37,10 @@ namespace Code.OfficeGame.BattleMode.Actions
 
             data.CurrentFrame++;
             if (data.CurrentFrame >= data.TotalFrames)
+            {
+                entity.animator.Play(EntryStateHash, 0, 0f);
                 data.Finished = true;
+            }
         }
 
         public override void Finish(EntityProperties entity, BattleActionData actionData, BattleActionDecisionResult result)
