@@ -28,8 +28,6 @@ namespace Example
 {
     public static class GameWorld
     {
-        public static readonly string[] AnimatorStates = { "WalkBlend", "Walk", "AttackMMA", "Stagger" };
-
         public static void Setup()
         {
             Shader.Register("Custom/HitboxVisualizer");

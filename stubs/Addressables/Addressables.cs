@@ -36,7 +36,6 @@ namespace UnityEngine.ResourceManagement.ResourceLocations
 {
     public interface IResourceLocation
     {
-        string PrimaryKey { get; }
     }
 }
 

@@ -1,18 +1,15 @@
 // Stand-in for Cysharp's ObservableCollections with its R3 extension (ObservableDictionary, ObserveDictionaryAdd): only the members the game calls, written from its calls.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using ObservableCollections;
 
 namespace ObservableCollections
 {
-    public class ObservableDictionary<TKey, TValue> : IEnumerable<KeyValuePair<TKey, TValue>>
+    public class ObservableDictionary<TKey, TValue>
     {
         private readonly Dictionary<TKey, TValue> _dictionary = new Dictionary<TKey, TValue>();
 
         internal event Action<TKey, TValue> Added;
-
-        public int Count => _dictionary.Count;
 
         public TValue this[TKey key]
         {
@@ -28,35 +25,14 @@ namespace ObservableCollections
             }
         }
 
-        public void Add(TKey key, TValue value)
-        {
-            _dictionary.Add(key, value);
-            Added?.Invoke(key, value);
-        }
-
         public bool Remove(TKey key)
         {
             return _dictionary.Remove(key);
         }
 
-        public bool TryGetValue(TKey key, out TValue value)
-        {
-            return _dictionary.TryGetValue(key, out value);
-        }
-
         public bool ContainsKey(TKey key)
         {
             return _dictionary.ContainsKey(key);
-        }
-
-        public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
-        {
-            return _dictionary.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 }

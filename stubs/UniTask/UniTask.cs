@@ -89,7 +89,6 @@ namespace Cysharp.Threading.Tasks
 
         public static UniTask<T> ToUniTask<T>(this AsyncOperationHandle<T> handle) => new UniTask<T>(Task.FromResult(handle.Result));
         public static TaskAwaiter<T> GetAwaiter<T>(this AsyncOperationHandle<T> handle) => handle.ToUniTask().GetAwaiter();
-        public static UniTask ToUniTask(this AsyncOperation operation) => default;
         public static TaskAwaiter GetAwaiter(this AsyncOperation operation) => Task.CompletedTask.GetAwaiter();
     }
 

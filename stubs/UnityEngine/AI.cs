@@ -3,12 +3,9 @@ using System;
 
 namespace UnityEngine.AI
 {
-    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
-
     public class NavMeshPath
     {
         public Vector3[] corners { get; internal set; } = Array.Empty<Vector3>();
-        public NavMeshPathStatus status { get; internal set; }
     }
 
     public static class NavMesh
@@ -18,7 +15,6 @@ namespace UnityEngine.AI
         public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
         {
             path.corners = new[] { sourcePosition, targetPosition };
-            path.status = NavMeshPathStatus.PathComplete;
             return true;
         }
     }

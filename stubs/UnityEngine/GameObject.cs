@@ -23,7 +23,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)Components[0];
-        public GameObject gameObject => this;
         public int layer { get; set; }
         public Scene scene => transform.parent != null ? transform.parent.gameObject.scene : _scene;
         public bool activeSelf => _activeSelf;

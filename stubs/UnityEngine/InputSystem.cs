@@ -18,7 +18,6 @@ namespace UnityEngine.InputSystem
 
         public string name { get; }
         public IReadOnlyList<InputAction> actions => _actions;
-        public bool enabled => _actions.Exists(a => a.enabled);
 
         public InputAction AddAction(string name)
         {

@@ -6,13 +6,12 @@ namespace UnityEngine.Pool
 {
     public interface IObjectPool<T> where T : class
     {
-        int CountInactive { get; }
         T Get();
         void Release(T element);
         void Clear();
     }
 
-    public class ObjectPool<T> : IObjectPool<T>, IDisposable where T : class
+    public class ObjectPool<T> : IObjectPool<T> where T : class
     {
         private readonly List<T> _inactive;
         private readonly Func<T> _createFunc;
@@ -35,8 +34,6 @@ namespace UnityEngine.Pool
         }
 
         public int CountAll { get; private set; }
-        public int CountActive => CountAll - CountInactive;
-        public int CountInactive => _inactive.Count;
 
         public T Get()
         {
@@ -80,7 +77,5 @@ namespace UnityEngine.Pool
             _inactive.Clear();
             CountAll = 0;
         }
-
-        public void Dispose() => Clear();
     }
 }

@@ -70,7 +70,7 @@ namespace UnityEngine
         public void Emit(int count) => EmittedCount += count;
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay }
 
     public class Canvas : Behaviour
     {

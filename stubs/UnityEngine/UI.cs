@@ -10,8 +10,6 @@ namespace UnityEngine.Events
         private readonly List<Action> _listeners = new();
 
         public void AddListener(Action call) => _listeners.Add(call);
-        public void RemoveListener(Action call) => _listeners.Remove(call);
-        public void RemoveAllListeners() => _listeners.Clear();
 
         public void Invoke()
         {
@@ -50,7 +48,7 @@ namespace UnityEngine.UI
         public ScaleMode uiScaleMode { get; set; }
         public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
 
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScaleMode { ScaleWithScreenSize }
     }
 }
 
