@@ -153,12 +153,13 @@ namespace BattleMode.Tests
             data.KnockbackDirection = new Vector3(0f, 0f, -1f);
             data.KnockbackSpeed = attack.KnockbackSpeed * 2f;
             data.KnockbackDistance = attack.KnockbackDistance;
-            while (!data.Finished)
+            for (int frame = 0; frame < data.TotalFrames; frame++)
             {
                 stugger.Tick(BattleTimeline.TickDelta, player, null, data);
                 player.animator.Update(BattleTimeline.TickDelta);
             }
 
+            Assert.True(data.Finished);
             Assert.True(Vector3.Distance(new Vector3(0f, 0f, -2f - attack.KnockbackDistance), player.KinematicCharacterMotor.TransientPosition) < 0.001f);
             Assert.True(player.animator.GetCurrentAnimatorStateInfo(0).IsName("WalkBlend"));
         }
