@@ -78,8 +78,8 @@ namespace Example
             root.AddComponent<KinematicCharacterMotor>();
             root.AddComponent<MovementController>();
 
-            var parts = new Dictionary<HitBoxPartType, BoxCollider>();
-            var modifiers = new Dictionary<HitBoxPartType, int>();
+            var parts = new List<HitBoxPartValue<BoxCollider>>();
+            var modifiers = new List<HitBoxPartValue<int>>();
             var hitBoxLayer = LayerMask.NameToLayer("HitBox");
             foreach (var (part, center, size, modifier) in new[]
                      {
@@ -94,14 +94,14 @@ namespace Example
                 var box = Child(root.transform, part.ToString(), center).AddComponent<BoxCollider>();
                 box.gameObject.layer = hitBoxLayer;
                 box.size = size;
-                parts[part] = box;
-                modifiers[part] = modifier;
+                parts.Add(new HitBoxPartValue<BoxCollider> { PartType = part, Value = box });
+                modifiers.Add(new HitBoxPartValue<int> { PartType = part, Value = modifier });
             }
 
-            Serialize(root.AddComponent<EntityHitBoxes>(), "bodyParts", parts);
+            Serialize(root.AddComponent<EntityHitBoxes>(), "bodyParts", parts.ToArray());
             var entityHealth = root.AddComponent<EntityHealth>();
             Serialize(entityHealth, "healthData", new HealthData { MaxHealth = health, CurrentHealth = health });
-            entityHealth.hitBoxPartModifier = modifiers;
+            entityHealth.hitBoxPartModifier = modifiers.ToArray();
 
             var visuals = root.AddComponent<EntityPreviewVisuals>();
             Serialize(visuals, "plannedVisual", Child(root.transform, "PlannedGhost", Vector3.zero));

@@ -1,6 +1,8 @@
 using Code.Game.Cleaning.Player;
+using System.Linq;
 using Code.Infrastructure.SceneLoader;
 using Code.OfficeGame.BattleMode.Actions;
+using Code.OfficeGame.BattleMode.Actions.Player;
 using Code.OfficeGame.BattleMode.Health.UI;
 using Code.OfficeGame.BattleMode.UI;
 using KinematicCharacterController;
@@ -39,11 +41,13 @@ namespace BattleMode.Tests
         public void DebugIdleAgainLeavesBattleAndPutsEverythingBack()
         {
             World.Start();
-            World.Run("press Debug/Idle", "frames 3");
+            World.Run("press Debug/Idle", "frames 3", "click Move", "press BattleMode/Mark 0 -10", "press BattleMode/Select", "frames 10");
             var panel = Scenes[SceneId.Battle].Resolve<BattleTimelinePanel>();
-            World.Run("press Debug/Idle", "frames 3");
+            World.Run("press Debug/Idle", "frames 30");
 
             Assert.False(Scenes.ContainsKey(SceneId.Battle));
+            Assert.Equal(new Vector3(0f, 0f, -2f), Fighters.Single(f => f.name == "Player").transform.position);
+            Assert.Empty(Object.FindObjectsByType<PlayerDecisionMarker>());
             Assert.True(panel == null);
             Assert.Empty(Object.FindObjectsByType<EntityHealthPanel>());
             Assert.Empty(Object.FindObjectsByType<ParticleSystem>());

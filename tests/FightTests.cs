@@ -107,6 +107,11 @@ namespace BattleMode.Tests
             var deadAt = frank.transform.position;
             World.Run("click Wait", "frames 100", "click Wait", "frames 100");
             Assert.Equal(deadAt, frank.transform.position);
+
+            World.Run("click PlayerAttackMMA", "press BattleMode/Mark 40 0");
+            var marked = Object.FindObjectsByType<PlayerDecisionMarker>().Single().transform.rotation;
+            World.Run("press BattleMode/Confirm", "frames 45");
+            Assert.True(Quaternion.Angle(marked, Fighter("Player").transform.rotation) < 1f);
         }
 
         [Fact]
@@ -177,22 +182,23 @@ namespace BattleMode.Tests
             GameWorld.Serialize(holoCop, "animator", copy.animator);
             GameWorld.Serialize(holoCop, "originAnimator", origin.animator);
             var steps = 0;
+            var startedAt = Vector3.zero;
             var cancel = new CancellationTokenSource();
 
             holoCop.Simulate((cop, step) =>
             {
-                steps++;
-                origin.KinematicCharacterMotor.SetPosition(new Vector3(1f, 0f, 1f + steps));
+                if (++steps == 1) startedAt = copy.transform.position;
+                copy.KinematicCharacterMotor.SetPosition(new Vector3(1f, 0f, 1f + steps));
                 return steps % 3 == 0;
             }, cancel.Token).Forget();
             Engine.Frames(2);
-            Assert.Equal((2, new Vector3(1f, 0f, 3f)), (steps, origin.transform.position));
+            Assert.Equal((2, new Vector3(1f, 0f, 1f), new Vector3(1f, 0f, 3f)), (steps, startedAt, copy.transform.position));
             Engine.Frame();
-            Assert.Equal(new Vector3(1f, 0f, 1f), origin.transform.position);
+            Assert.Equal(new Vector3(1f, 0f, 1f), copy.transform.position);
             Engine.Frame();
             cancel.Cancel();
             Engine.Frame();
-            Assert.Equal(new Vector3(1f, 0f, 1f), origin.transform.position);
+            Assert.Equal((new Vector3(1f, 0f, 1f), new Vector3(1f, 0f, 1f)), (copy.transform.position, origin.transform.position));
             Assert.False(holoCop.gameObject.activeSelf);
         }
     }

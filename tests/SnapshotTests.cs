@@ -1,7 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
 using Code.Game.Minigames.MusicGame;
 using Code.Infrastructure.Utils;
 using Code.OfficeGame.BattleMode.Actions;
+using Code.OfficeGame.BattleMode.Actions.Deciders;
+using Code.OfficeGame.BattleMode.Snapshots;
 using UnityEngine;
 using Xunit;
 
@@ -63,6 +66,26 @@ namespace BattleMode.Tests
                 ((AttackBattleActionData)attack.GetSnapshot()).TransitionFrames, attack.GetSnapshot().Finished));
             Assert.Equal(2f, ((StuggerActionData)stugger.GetSnapshot()).KnockbackDistance);
             Assert.Equal(5, ((WaitBattleActionData)wait.GetSnapshot()).WaitFrames);
+        }
+
+        [Fact]
+        public void PreviewSnapshotsForgetAFighterThatNoLongerHasAnAction()
+        {
+            World.Reset();
+            var fighter = World.Spawn("Dummy", Vector3.zero).GetComponent<EntityProperties>();
+            var id = fighter.GetEntityId();
+            var fighters = new Dictionary<EntityId, EntityProperties> { [id] = fighter };
+            var results = new Dictionary<EntityId, BattleActionDecisionResult> { [id] = new AsIsBattleActionDeciderResult() };
+            var datas = new Dictionary<EntityId, BattleActionData> { [id] = new WaitBattleActionData() };
+            var snapshots = new SnapshotUtilityNonStatic();
+            snapshots.GetSnapshots(fighters, results, datas);
+            results.Clear();
+            datas.Clear();
+
+            snapshots.GetSnapshots(fighters, results, datas);
+            snapshots.RestoreFromSnapshots(fighters, results, datas);
+            Assert.Empty(results);
+            Assert.Empty(datas);
         }
 
         [Fact]

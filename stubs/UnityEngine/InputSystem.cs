@@ -1,5 +1,5 @@
 // Stand-in for Unity's Input System (UnityEngine.InputSystem): action maps and actions raised by the host through
-// InputSystem.Perform/Cancel("Map/Action", value) the way a device would; only enabled actions raise their events.
+// InputSystem.Perform/Cancel("Map/Action", value) the way a device would; only enabled actions with a binding raise their events.
 using System;
 using System.Collections.Generic;
 
@@ -19,9 +19,9 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public IReadOnlyList<InputAction> actions => _actions;
 
-        public InputAction AddAction(string name)
+        public InputAction AddAction(string name, string binding = null)
         {
-            var action = new InputAction(name, this);
+            var action = new InputAction(name, this, binding);
             _actions.Add(action);
             return action;
         }
@@ -44,10 +44,13 @@ namespace UnityEngine.InputSystem
 
     public class InputAction
     {
-        internal InputAction(string name, InputActionMap map)
+        private readonly string _binding;
+
+        internal InputAction(string name, InputActionMap map, string binding)
         {
             this.name = name;
             actionMap = map;
+            _binding = binding;
         }
 
         public string name { get; }
@@ -62,7 +65,7 @@ namespace UnityEngine.InputSystem
 
         internal void Raise(bool perform, object value)
         {
-            if (!enabled) return;
+            if (!enabled || _binding == null) return;
             var context = new CallbackContext(this, value);
             (perform ? performed : canceled)?.Invoke(context);
         }

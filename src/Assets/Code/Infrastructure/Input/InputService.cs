@@ -17,6 +17,16 @@ namespace Code.Infrastructure.Input
             { InputGroupType.Decider, ActionMappings.BattleMode }
         };
 
+        private static readonly Dictionary<Enum, string> Bindings = new()
+        {
+            { DebugKeys.Idle, "<Keyboard>/f1" },
+            { InputContrActionType.ChangeRotation, "<Mouse>/rightButton" },
+            { InputContrActionType.Select, "<Mouse>/leftButton" },
+            { InputContrActionType.Confirm, "<Keyboard>/enter" },
+            { InputContrActionType.Cancel, "<Keyboard>/escape" },
+            { InputContrActionType.Mark, "<Pointer>/delta" }
+        };
+
         private readonly Dictionary<ActionMappings, InputActionMap> _maps = new();
 
         public InputService()
@@ -24,8 +34,8 @@ namespace Code.Infrastructure.Input
             foreach (var (mapping, actions) in MapActions)
             {
                 var map = new InputActionMap(mapping.ToString());
-                foreach (var action in Enum.GetNames(actions))
-                    map.AddAction(action);
+                foreach (Enum action in Enum.GetValues(actions))
+                    map.AddAction(action.ToString(), binding: Bindings[action]);
                 _maps[mapping] = map;
             }
         }

@@ -205,7 +205,7 @@ namespace Code.OfficeGame.BattleMode.Actions
                 // Если в снапшоте был активный переход — попытаемся воспроизвести его как CrossFade
                 if (lay.IsInTransition && lay.NextFullPathHash != 0)
                 {
-                    float duration = Mathf.Max(0f, lay.RemainingTransitionDuration);
+                    float duration = Mathf.Max(0f, lay.RemainingTransitionDuration) / targetAnimator.GetCurrentAnimatorStateInfo(i).length;
                     // Используем CrossFade, чтобы перевести аниматор в то состояние перехода.
                     targetAnimator.CrossFade(lay.NextFullPathHash, duration, i, lay.NextNormalizedTime);
                 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Code.OfficeGame.BattleMode.HitBoxes;
 using R3;
 using UnityEngine;
@@ -11,7 +12,7 @@ namespace Code.OfficeGame.BattleMode.Health
         private HealthData healthData;
         
         [SerializeField]
-        public Dictionary<HitBoxPartType, int> hitBoxPartModifier = new();
+        public HitBoxPartValue<int>[] hitBoxPartModifier = { };
 
         private ReactiveProperty<HealthData> _healthData;
         public ReadOnlyReactiveProperty<HealthData> HealthData => _healthData;
@@ -31,7 +32,7 @@ namespace Code.OfficeGame.BattleMode.Health
                 return;
             }
             
-            int currentHealth = _healthData.CurrentValue.CurrentHealth - damage * hitBoxPartModifier[hitBoxPart];
+            int currentHealth = _healthData.CurrentValue.CurrentHealth - damage * hitBoxPartModifier.First(x => x.PartType == hitBoxPart).Value;
             _healthData.Value = new HealthData
             {
                 MaxHealth = _healthData.CurrentValue.MaxHealth,

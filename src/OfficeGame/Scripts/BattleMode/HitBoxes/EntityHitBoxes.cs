@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Code.OfficeGame.BattleMode.HitBoxes
@@ -7,7 +8,7 @@ namespace Code.OfficeGame.BattleMode.HitBoxes
     public class EntityHitBoxes : MonoBehaviour
     {
         [SerializeField] 
-        private Dictionary<HitBoxPartType, BoxCollider> bodyParts;
+        private HitBoxPartValue<BoxCollider>[] bodyParts;
 
         private LayerMask _hitBoxLayerMask;
 
@@ -19,7 +20,7 @@ namespace Code.OfficeGame.BattleMode.HitBoxes
         
         public void CheckHitsForCurrentFrame(Action<Collider, Collider> onNewTargetHit, HitBoxPartType hitBoxPartType)
         {
-            BoxCollider boxCollider = bodyParts[hitBoxPartType];
+            BoxCollider boxCollider = bodyParts.First(x => x.PartType == hitBoxPartType).Value;
             
             Transform t = boxCollider.transform;
             HitboxDrawer.DrawBox(boxCollider, Color.red, 1f / 60f);

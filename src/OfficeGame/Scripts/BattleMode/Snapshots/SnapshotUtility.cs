@@ -15,6 +15,10 @@ namespace Code.OfficeGame.BattleMode.Snapshots
             Dictionary<EntityId, BattleActionDecisionResult> actionDecisionResults,
             Dictionary<EntityId, BattleActionData> battleActionDatas)
         {
+            resultsSnapshots.Clear();
+            actionDataSnapshots.Clear();
+            entitySnapshots.Clear();
+
             foreach (var (id, entity) in entities)
             {
                 if (!actionDecisionResults.TryGetValue(id, out var result) ||

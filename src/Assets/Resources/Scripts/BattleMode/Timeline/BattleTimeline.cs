@@ -401,7 +401,7 @@ namespace Code.OfficeGame.BattleMode.Timeline
                 _timelinePanel.SetPreviousActionText(entityResultSnapshot.ActionType.ToString());
             }
 
-            while (decidedActionType == BattleActionType.None || ctx.IsCancellationRequested)
+            while (decidedActionType == BattleActionType.None && !ctx.IsCancellationRequested)
             {
                 Cursor.lockState = CursorLockMode.Confined;
                 ((CameraBattleModeState)_cameraStateMachine.CurrentBaseState).battleDeciding = true;
@@ -415,6 +415,7 @@ namespace Code.OfficeGame.BattleMode.Timeline
                 var deciderType = _battleActions[decidedActionType].DeciderType;
 
                 _battleActionDeciders[deciderType].MountDecider(entity);
+                using var unmountOnCancel = ctx.Register(_battleActionDeciders[deciderType].UnmountDecider);
 
                 var previewCancellationToken = new CancellationTokenSource();
 
@@ -444,7 +445,7 @@ namespace Code.OfficeGame.BattleMode.Timeline
                         _actionDecisionResults[entityId] = decisionResult;
                         _battleActionDatas[entityId] = actionData;
 
-                        previewCancellationToken = new CancellationTokenSource();
+                        previewCancellationToken = CancellationTokenSource.CreateLinkedTokenSource(ctx);
 
                         await _preview.WaitAsync(previewCancellationToken.Token);
 

@@ -100,6 +100,7 @@ namespace Code.OfficeGame.BattleMode.Actions.Deciders
             _playerDecisionMarker.Toggle(true);
 
             _targetRotation = entityProperties.KinematicCharacterMotor.TransientRotation;
+            _chosenRotation = default;
             _entityPosition = entityProperties.KinematicCharacterMotor.TransientPosition;
 
             IsMounted = true;

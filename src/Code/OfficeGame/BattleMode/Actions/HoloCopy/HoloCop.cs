@@ -35,6 +35,7 @@ namespace Code.OfficeGame.BattleMode.Actions.HoloCopy
         {
             _initialMotorPosition = originMotor.TransientPosition;
             _initialMotorRotation = originMotor.TransientRotation;
+            motor.SetPositionAndRotation(_initialMotorPosition, _initialMotorRotation, true);
 
             var stateInfo = originAnimator.GetCurrentAnimatorStateInfo(0);
             _initialAnimationState = stateInfo.shortNameHash;
@@ -52,7 +53,7 @@ namespace Code.OfficeGame.BattleMode.Actions.HoloCopy
             animator.transform.localPosition = Vector3.zero;
             animator.transform.localRotation = Quaternion.identity;
 
-            originMotor.SetPositionAndRotation(_initialMotorPosition, _initialMotorRotation, true);
+            motor.SetPositionAndRotation(_initialMotorPosition, _initialMotorRotation, true);
 
             Physics.SyncTransforms();
         }
