@@ -1,5 +1,5 @@
-using Code.Game.Cleaning.Player;
 using System.Linq;
+using Code.Game.Cleaning.Player;
 using Code.Infrastructure.SceneLoader;
 using Code.OfficeGame.BattleMode.Actions;
 using Code.OfficeGame.BattleMode.Actions.Player;

@@ -88,11 +88,6 @@ namespace UnityEngine
                     for (int i = 0; i < newArray.Length; i++)
                         newArray.SetValue(RemapValue(newArray.GetValue(i), map), i);
                     return newArray;
-                case IDictionary dictionary when value.GetType().IsGenericType:
-                    var newDictionary = (IDictionary)Activator.CreateInstance(value.GetType());
-                    foreach (DictionaryEntry entry in dictionary)
-                        newDictionary[entry.Key] = RemapValue(entry.Value, map);
-                    return newDictionary;
                 case IList list when value.GetType().IsGenericType:
                     var newList = (IList)Activator.CreateInstance(value.GetType());
                     foreach (var item in list)
