@@ -1,6 +1,7 @@
 using System.Linq;
 using Code.Infrastructure.Utils;
 using Code.OfficeGame.BattleMode.Actions.Deciders;
+using Code.OfficeGame.BattleMode.Timeline;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -39,7 +40,7 @@ namespace Code.OfficeGame.BattleMode.Actions
                 Path = path,
                 Corners = path.corners,
                 IsRotateOnly = length < 0.01f,
-                TotalFrames = Mathf.CeilToInt(length / MoveSpeed * 60f)
+                TotalFrames = Mathf.CeilToInt(length / MoveSpeed * BattleTimeline.TicksPerSecond)
             };
         }
 
@@ -52,7 +53,7 @@ namespace Code.OfficeGame.BattleMode.Actions
             if (!data.WasStarted)
             {
                 data.WasStarted = true;
-                entity.animator.CrossFadeInFixedTime(_parameters.StateHash, _parameters.TransitionFrames / 60f);
+                entity.animator.CrossFadeInFixedTime(_parameters.StateHash, _parameters.TransitionFrames * BattleTimeline.TickDelta);
             }
 
             data.CurrentFrame++;

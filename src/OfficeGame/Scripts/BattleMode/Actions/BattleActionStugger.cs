@@ -1,6 +1,7 @@
 using System.Linq;
 using Code.Infrastructure.Utils;
 using Code.OfficeGame.BattleMode.Actions.Deciders;
+using Code.OfficeGame.BattleMode.Timeline;
 using UnityEngine;
 
 namespace Code.OfficeGame.BattleMode.Actions
@@ -28,7 +29,7 @@ namespace Code.OfficeGame.BattleMode.Actions
             var motor = entity.KinematicCharacterMotor;
 
             if (data.CurrentFrame == 0)
-                entity.animator.CrossFadeInFixedTime(_parameters.StateHash, _parameters.TransitionFrames / 60f);
+                entity.animator.CrossFadeInFixedTime(_parameters.StateHash, _parameters.TransitionFrames * BattleTimeline.TickDelta);
 
             float travelled = data.CurrentFrame * data.KnockbackSpeed * tickDelta;
             float step = Mathf.Min(data.KnockbackSpeed * tickDelta, data.KnockbackDistance - travelled);

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Code.OfficeGame.BattleMode.Timeline;
 using UnityEngine;
 
 namespace Code.OfficeGame.BattleMode.HitBoxes
@@ -22,7 +23,7 @@ namespace Code.OfficeGame.BattleMode.HitBoxes
             BoxCollider boxCollider = bodyParts.First(x => x.PartType == hitBoxPartType).Value;
             
             Transform t = boxCollider.transform;
-            HitboxDrawer.DrawBox(boxCollider, Color.red, 1f / 60f);
+            HitboxDrawer.DrawBox(boxCollider, Color.red, BattleTimeline.TickDelta);
 
             Vector3 center = t.TransformPoint(boxCollider.center);
             Vector3 halfExtents = Vector3.Scale(boxCollider.size * 0.5f, t.lossyScale);

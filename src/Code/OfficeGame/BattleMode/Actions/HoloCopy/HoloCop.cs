@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using Code.Game.Gameplay.Player;
+using Code.OfficeGame.BattleMode.Timeline;
 using Cysharp.Threading.Tasks;
 using KinematicCharacterController;
 using UnityEngine;
@@ -9,7 +10,7 @@ namespace Code.OfficeGame.BattleMode.Actions.HoloCopy
 {
     public class HoloCop : MonoBehaviour
     {
-        private const float SimulationStep = 1f / 60f;
+        private const float SimulationStep = BattleTimeline.TickDelta;
 
         private Func<HoloCop, float, bool> _action;
 

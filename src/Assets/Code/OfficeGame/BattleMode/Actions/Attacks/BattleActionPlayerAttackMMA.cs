@@ -1,6 +1,7 @@
 using Code.Infrastructure.Particles;
 using Code.OfficeGame.BattleMode.Actions.Deciders;
 using Code.OfficeGame.BattleMode.HitBoxes;
+using Code.OfficeGame.BattleMode.Timeline;
 using UnityEngine;
 using Code.Game.Entities;
 using Code.Infrastructure.Utils;
@@ -43,8 +44,8 @@ namespace Code.OfficeGame.BattleMode.Actions.Attacks
                 entity.SyncRootMotionToMotor(true);
                 var animator = entity.animator;
                 animator.applyRootMotion = true;
-                var normalizedTime = data.TransitionFrames * (1f / 60f);
-                animator.CrossFadeInFixedTime(_attackData.StateHash, normalizedTime);
+                var transitionDuration = data.TransitionFrames * BattleTimeline.TickDelta;
+                animator.CrossFadeInFixedTime(_attackData.StateHash, transitionDuration);
             }
             else if (data.CurrentFrame <= data.TransitionFrames && data.TransitionFrames > 0)
             {
