@@ -196,8 +196,8 @@ namespace Code.OfficeGame.BattleMode.Timeline
             {
                 _snapshotUtility.RestoreFromSnapshots(entities, _actionDecisionResults, _battleActionDatas);
 
-                foreach (var (entityId1, entity1) in entities)
-                    entity1.EntityPreviewVisuals.HidePreviewState();
+                foreach (var (_, entity) in entities)
+                    entity.EntityPreviewVisuals.HidePreviewState();
 
                 _preview.Release();
             }

@@ -130,9 +130,9 @@ namespace Code.OfficeGame.BattleMode.Actions.Deciders
 
             RaycastHit hit = _hitBuffer[0];
 
-            Vector3 lType = hit.point;
-            lType.y = _entityPosition.y;
-            var direction = lType - _entityPosition;
+            Vector3 lookPoint = hit.point;
+            lookPoint.y = _entityPosition.y;
+            var direction = lookPoint - _entityPosition;
             _targetRotation = Quaternion.LookRotation(direction.normalized, Vector3.up);
             _playerDecisionMarker.transform.rotation = _targetRotation;
             _playerDecisionMarker.transform.position = hit.point;

@@ -11,16 +11,16 @@ namespace Code.OfficeGame.BattleMode.Actions.Attacks
 {
     public class BattleActionPlayerAttackMMA : BattleAction
     {
-        private AttackActionConfig _attackData;
+        private AttackActionConfig _attackConfig;
         private IParticleService _particleService;
         public int EntryStateHash => Animator.StringToHash("WalkBlend");
 
-        public BattleActionPlayerAttackMMA(MultipleConfig<BattleActionParameters> attackData,
+        public BattleActionPlayerAttackMMA(MultipleConfig<BattleActionParameters> parameters,
             IParticleService particleService)
         {
             _particleService = particleService;
-            _attackData =
-                (AttackActionConfig)attackData.Configs.SingleOrDefault(x => x.ActionType == ActionType);
+            _attackConfig =
+                (AttackActionConfig)parameters.Configs.SingleOrDefault(x => x.ActionType == ActionType);
         }
 
         public override BattleActionType ActionType => BattleActionType.PlayerAttackMMA;
@@ -29,7 +29,7 @@ namespace Code.OfficeGame.BattleMode.Actions.Attacks
             BattleActionDecisionResult battleActionDecisionResult,
             BattleActionData battleActionData)
         {
-            AttackBattleActionData data = (battleActionData as AttackBattleActionData);
+            AttackBattleActionData data = battleActionData as AttackBattleActionData;
             RotationBattleActionDeciderResult attackDecision = default;
             if (data == null || (attackDecision = battleActionDecisionResult as RotationBattleActionDeciderResult) == null)
             {
@@ -39,13 +39,13 @@ namespace Code.OfficeGame.BattleMode.Actions.Attacks
 
             if (data.CurrentFrame == 0)
             {
-                data.TransitionFrames = _attackData.TransitionFrames;
-                data.TotalFrames = _attackData.TotalFrames;
+                data.TransitionFrames = _attackConfig.TransitionFrames;
+                data.TotalFrames = _attackConfig.TotalFrames;
                 entity.SyncRootMotionToMotor(true);
                 var animator = entity.animator;
                 animator.applyRootMotion = true;
                 var transitionDuration = data.TransitionFrames * BattleTimeline.TickDelta;
-                animator.CrossFadeInFixedTime(_attackData.StateHash, transitionDuration);
+                animator.CrossFadeInFixedTime(_attackConfig.StateHash, transitionDuration);
             }
             else if (data.CurrentFrame <= data.TransitionFrames && data.TransitionFrames > 0)
             {
@@ -59,9 +59,9 @@ namespace Code.OfficeGame.BattleMode.Actions.Attacks
             }
 
             data.CurrentFrame++;
-            if (data.CurrentFrame >= _attackData.HitboxStartFrame && data.CurrentFrame <= _attackData.HitboxEndFrame)
+            if (data.CurrentFrame >= _attackConfig.HitboxStartFrame && data.CurrentFrame <= _attackConfig.HitboxEndFrame)
             {
-                entity.EntityHitBoxes.CheckHitsForCurrentFrame(OnEnemyHit, _attackData.AttackingBodyPart);
+                entity.EntityHitBoxes.CheckHitsForCurrentFrame(OnEnemyHit, _attackConfig.AttackingBodyPart);
                 entity.EntityHitBoxes.CheckHitsForCurrentFrame(OnEnemyHit, HitBoxPartType.RAnkle);
             }
 
@@ -81,7 +81,7 @@ namespace Code.OfficeGame.BattleMode.Actions.Attacks
             BattleActionDecisionResult result)
         {
             var data = new AttackBattleActionData();
-            data.TotalFrames = _attackData.TotalFrames;
+            data.TotalFrames = _attackConfig.TotalFrames;
             return data;
         }
 
@@ -92,24 +92,24 @@ namespace Code.OfficeGame.BattleMode.Actions.Attacks
 
         private void OnEnemyHit(Collider attacker, Collider enemyCollider)
         {
-            var enemy = enemyCollider.GetComponentInParent<EntityProperties>().GetEntityId();
-            var attackerEntityProperties = attacker.GetComponentInParent<EntityProperties>().GetEntityId();
-            var direction = attacker.transform.TransformDirection(_attackData.LocalKnockbackDirection);
+            var enemyId = enemyCollider.GetComponentInParent<EntityProperties>().GetEntityId();
+            var attackerId = attacker.GetComponentInParent<EntityProperties>().GetEntityId();
+            var direction = attacker.transform.TransformDirection(_attackConfig.LocalKnockbackDirection);
             direction.y = 0;
             direction.Normalize();
             var stunActionData = new StuggerActionData()
             {
-                TotalFrames = _attackData.StuggerFrames,
+                TotalFrames = _attackConfig.StuggerFrames,
                 CurrentFrame = 0,
                 KnockbackDirection = direction,
-                KnockbackSpeed = _attackData.KnockbackSpeed,
-                KnockbackDistance = _attackData.KnockbackDistance
+                KnockbackSpeed = _attackConfig.KnockbackSpeed,
+                KnockbackDistance = _attackConfig.KnockbackDistance
             };
             var stunDecisionResult = new AsIsBattleActionDeciderResult() { ActionType = BattleActionType.Stugger };
             EntityAttackedData data = new EntityAttackedData()
                 { ForcedActionData = stunActionData, ForcedDecisionResult = stunDecisionResult,
-                    Damage = _attackData.Damage};
-            battleTimeline.AttackRequest(attackerEntityProperties, enemy, data);
+                    Damage = _attackConfig.Damage};
+            battleTimeline.AttackRequest(attackerId, enemyId, data);
             _particleService.EmitOneShot(new ParticlePartitionIDPair(ParticlePartition.HitParticles, 0),
                 15, enemyCollider.transform.position, Quaternion.identity);
         }
