@@ -93,7 +93,7 @@ namespace UnityEngine
                     foreach (var item in list)
                         newList.Add(RemapValue(item, map));
                     return newList;
-                case not null and not Delegate when value.GetType().IsClass && value.GetType().IsSerializable && value is not string:
+                case not null and not Delegate when value.GetType() is { IsSerializable: true, IsPrimitive: false, IsEnum: false } && value is not string:
                     var copy = typeof(object).GetMethod(nameof(MemberwiseClone), BindingFlags.Instance | BindingFlags.NonPublic)!
                         .Invoke(value, null);
                     Remap(copy, map);
